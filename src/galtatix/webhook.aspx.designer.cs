@@ -1,0 +1,7 @@
+namespace galtatix
+{
+    public partial class webhook
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}
