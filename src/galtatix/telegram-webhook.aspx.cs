@@ -40,7 +40,7 @@ namespace galtatix
 
             Response.StatusCode = 200; // Telegram expects 200
         }
-        private void SaveToDB(long chatId, long userId, string username, string text)
+        internal static void SaveToDB(long chatId, long userId, string username, string text)
         {
             string cs = ConfigurationManager.ConnectionStrings["DB"].ConnectionString;
 

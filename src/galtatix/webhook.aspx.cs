@@ -34,6 +34,7 @@ namespace galtatix
 
         private void SaveMessage(long chatId, long userId, string username, string text)
         {
+            telegram_webhook.SaveToDB(chatId, userId, username, text);
         }
     }
 }
