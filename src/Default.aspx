@@ -1,4 +1,4 @@
-<%@ Page Language="C#" MasterPageFile="~/Site.Master" %>
+<%@ Page MasterPageFile="~/Site.Master" %>
 <asp:Content ContentPlaceHolderID="MainContent" runat="server">
     <h2>Telegram messages</h2>
     <ul id="feed"></ul>

@@ -1,1 +1,1 @@
-<%@ Application Language="C#" Inherits="galtatix.Global" %>
+<%@ Application Inherits="galtatix.Global" %>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Http;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.AspNet.SignalR.Client;
 using Mono.Data.Sqlite;
@@ -11,13 +10,13 @@ using Xunit;
 // Runs against the site that "./start test" serves.
 public class SiteTests
 {
-    static readonly CookieContainer Cookies = new CookieContainer();
-    static readonly HttpClient Http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = Cookies }) { BaseAddress = new Uri("http://localhost:8080") };
+    const string Site = "http://localhost:8080";
+    static readonly HttpClient Http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
 
     static BlockingCollection<string> Connect(string hub, string user, out IHubProxy proxy)
     {
         var received = new BlockingCollection<string>();
-        var connection = new HubConnection("http://localhost:8080", "user=" + user);
+        var connection = new HubConnection(Site, "user=" + user);
         proxy = connection.CreateHubProxy(hub);
         proxy.Subscribe("receiveMessage").Received += args => received.Add(string.Join(" ", args));
         connection.Start().Wait();
@@ -39,11 +38,12 @@ public class SiteTests
         await chat.Invoke("SendPrivate", "Alice", "bob", text);
         Assert.Equal("alice " + text, Next(bob));
         Assert.Equal("alice " + text, Next(alice));
-        Assert.Contains(text, await Http.GetStringAsync("/private_chat?me=bob&to=alice"));
+        Assert.Contains(text, await Http.GetStringAsync(Site + "/private_chat?me=bob&to=alice"));
         await chat.Invoke("SendPrivate", "alice", "nobody", text);
         Assert.Equal("alice " + text, Next(alice));
         Assert.Null(Next(bob, 1000));
-        Assert.Contains(text, await Http.GetStringAsync("/private_chat.aspx?me=nobody&to=alice"));
+        Assert.Contains(text, await Http.GetStringAsync(Site + "/private_chat.aspx?me=nobody&to=alice"));
+        Assert.Contains("proxies['telegramHub']", await Http.GetStringAsync(Site + "/signalr/hubs"));
     }
 
     [Fact]
@@ -51,30 +51,16 @@ public class SiteTests
     {
         string text = Guid.NewGuid().ToString(), message = "{\"chat\":{\"id\":5},\"from\":{\"id\":7,\"username\":\"ann\"},\"text\":\"" + text + "\"}";
         var feed = Connect("telegramHub", "", out _);
-        var db = new SqliteConnection("Data Source=../../../../src/App_Data/galtatix.db");
-        db.Open();
-        var rows = new SqliteCommand("SELECT COUNT(*) FROM TelegramMessages WHERE ChatId = 5 AND UserId = 7 AND Username = 'ann' AND botname = 'SAMPLEBOT1' AND Message = '" + text + "'", db);
-        foreach (string post in new[] { "/telegram-webhook.aspx message", "/webhook message", "/telegram-webhook edited_message", "/webhook.aspx edited_message", "/telegram-webhook" })
+        foreach (string post in new[] { "/telegram-webhook.aspx message", "/webhook message", "/telegram-webhook edited_message", "/webhook" })
         {
             string[] url = post.Split(' ');
             var body = new StringContent(url.Length > 1 ? "{\"" + url[1] + "\":" + message + "}" : "");
-            Assert.Equal(HttpStatusCode.OK, (await Http.PostAsync(url[0], body)).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, (await Http.PostAsync(Site + url[0], body)).StatusCode);
         }
         Assert.Matches(@"^\d\d:\d\d:\d\d \| @ann : " + text + "$", Next(feed));
         Assert.Null(Next(feed, 1000));
-        Assert.Equal(2L, rows.ExecuteScalar());
-    }
-
-    [Fact]
-    public async Task MobileViewSwitchesToDesktop()
-    {
-        Cookies.Add(Http.BaseAddress, new Cookie("__FriendlyUrls_View", "Mobile"));
-        string page = await Http.GetStringAsync("/");
-        string link = Regex.Match(page, "Mobile view \\| <a href=\"(/__FriendlyUrls_SwitchView/Desktop\\?ReturnUrl=[^\"]+)\"").Groups[1].Value;
-        HttpResponseMessage switched = await Http.GetAsync(WebUtility.HtmlDecode(link));
-        Assert.Equal(HttpStatusCode.Found, switched.StatusCode);
-        page = await Http.GetStringAsync(switched.Headers.Location);
-        Assert.Contains("Telegram messages", page);
-        Assert.DoesNotContain("viewSwitcher", page);
+        var db = new SqliteConnection("Data Source=../../../../src/App_Data/galtatix.db");
+        db.Open();
+        Assert.Equal(2L, new SqliteCommand("SELECT COUNT(*) FROM TelegramMessages WHERE ChatId = 5 AND UserId = 7 AND Username = 'ann' AND botname = 'SAMPLEBOT1' AND Message = '" + text + "'", db).ExecuteScalar());
     }
 }

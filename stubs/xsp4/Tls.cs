@@ -6,9 +6,9 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace Mono.Security.Protocol.Tls
 {
-    public delegate AsymmetricAlgorithm PrivateKeySelectionCallback(X509Certificate certificate, string targetHost);
+    public delegate AsymmetricAlgorithm PrivateKeySelectionCallback(X509Certificate certificate, string host);
 
-    public delegate bool CertificateValidationCallback(X509Certificate certificate, int[] certificateErrors);
+    public delegate bool CertificateValidationCallback(X509Certificate certificate, int[] errors);
 
     public enum SecurityProtocolType
     {

@@ -1,9 +1,9 @@
-// Stand-in for Microsoft.Owin.Host.SystemWeb (not served here): runs requests through the pipeline of owin:AppStartup.
+// Stand-in for Microsoft.Owin.Host.SystemWeb (not served here): runs requests through the pipeline of owin:AppStartup;
+// what it passes on goes back to ASP.NET.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
-using System.Linq;
 using System.Threading.Tasks;
 using System.Web;
 using System.Web.Compilation;
@@ -38,20 +38,18 @@ namespace Microsoft.Owin.Host.SystemWeb
         {
             HttpContext context = ((HttpApplication)sender).Context;
             HttpRequest request = context.Request;
-            var body = new ResponseBody { Response = context.Response };
-            var env = body.Env = new Dictionary<string, object>
-            {
-                { "owin.RequestMethod", request.HttpMethod },
-                { "owin.RequestScheme", request.Url.Scheme },
-                { "owin.RequestPath", request.Path },
-                { "owin.RequestQueryString", request.Url.Query.TrimStart('?') },
-                { "owin.RequestHeaders", request.Headers.AllKeys.ToDictionary(name => name, request.Headers.GetValues, StringComparer.OrdinalIgnoreCase) },
-                { "owin.RequestBody", request.InputStream },
-                { "owin.ResponseHeaders", new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase) },
-                { "owin.ResponseBody", body }
-            };
-            await Pipeline.Value(env);
-            if (!env.ContainsKey("host.PassedOn"))
+            var owin = new OwinContext();
+            owin.Request.Method = request.HttpMethod;
+            owin.Request.Scheme = request.Url.Scheme;
+            owin.Request.Path = new PathString(request.Path);
+            owin.Request.QueryString = new QueryString(request.Url.Query.TrimStart('?'));
+            owin.Request.Body = request.InputStream;
+            foreach (string name in request.Headers)
+                owin.Request.Headers.SetValues(name, request.Headers.GetValues(name));
+            var body = new ResponseBody { Response = context.Response, Owin = owin.Response };
+            owin.Response.Body = body;
+            await Pipeline.Value(owin.Environment);
+            if (!owin.Environment.ContainsKey("host.PassedOn"))
             {
                 body.Flush();
                 context.ApplicationInstance.CompleteRequest();
@@ -62,20 +60,7 @@ namespace Microsoft.Owin.Host.SystemWeb
         private class ResponseBody : MemoryStream
         {
             public HttpResponse Response;
-            public IDictionary<string, object> Env;
-            private bool started;
-
-            private void Start()
-            {
-                if (started)
-                    return;
-                started = true;
-                object status;
-                Response.StatusCode = Env.TryGetValue("owin.ResponseStatusCode", out status) ? (int)status : 200;
-                foreach (var header in (IDictionary<string, string[]>)Env["owin.ResponseHeaders"])
-                    foreach (string value in header.Value)
-                        Response.AppendHeader(header.Key, value);
-            }
+            public IOwinResponse Owin;
 
             public override void Write(byte[] buffer, int offset, int count)
             {
@@ -87,6 +72,17 @@ namespace Microsoft.Owin.Host.SystemWeb
             {
                 Start();
                 Response.Flush();
+            }
+
+            private void Start()
+            {
+                if (Owin == null)
+                    return;
+                Response.StatusCode = Owin.StatusCode;
+                foreach (var header in Owin.Headers)
+                    foreach (string value in header.Value)
+                        Response.AppendHeader(header.Key, value);
+                Owin = null;
             }
         }
     }
