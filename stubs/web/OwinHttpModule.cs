@@ -51,7 +51,7 @@ namespace Microsoft.Owin.Host.SystemWeb
             await Pipeline.Value(owin.Environment);
             if (!owin.Environment.ContainsKey("host.PassedOn"))
             {
-                body.Flush();
+                body.Start();
                 context.ApplicationInstance.CompleteRequest();
             }
         }
@@ -74,7 +74,7 @@ namespace Microsoft.Owin.Host.SystemWeb
                 Response.Flush();
             }
 
-            private void Start()
+            public void Start()
             {
                 if (Owin == null)
                     return;
