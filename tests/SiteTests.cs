@@ -54,7 +54,7 @@ public class SiteTests
         foreach (string post in new[] { "/telegram-webhook.aspx message", "/webhook message", "/telegram-webhook edited_message", "/webhook" })
         {
             string[] url = post.Split(' ');
-            var body = new StringContent(url.Length > 1 ? "{\"" + url[1] + "\":" + message + "}" : "");
+            var body = new StringContent(url.Length > 1 ? "{\"" + url[1] + "\":" + message + "}" : "", null, "application/json");
             Assert.Equal(HttpStatusCode.OK, (await Http.PostAsync(Site + url[0], body)).StatusCode);
         }
         Assert.Matches(@"^\d\d:\d\d:\d\d \| @ann : " + text + "$", Next(feed));

@@ -2,6 +2,6 @@ CREATE TABLE TelegramMessages (
     ChatId BIGINT,
     UserId BIGINT,
     Username NVARCHAR(100),
-    Message NVARCHAR(4096),
+    Message NTEXT,
     botname NVARCHAR(50)
 );
