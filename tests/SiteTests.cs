@@ -12,6 +12,7 @@ public class SiteTests
 {
     const string Site = "http://localhost:8080";
     static readonly HttpClient Http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+    static readonly HttpClient Telegram = new HttpClient { DefaultRequestHeaders = { { "X-Telegram-Bot-Api-Secret-Token", "change-me" } } };
 
     static BlockingCollection<string> Connect(string hub, string user, out IHubProxy proxy)
     {
@@ -43,6 +44,7 @@ public class SiteTests
         Assert.Equal("alice " + text, Next(alice));
         Assert.Null(Next(bob, 1000));
         Assert.Contains(text, await Http.GetStringAsync(Site + "/private_chat.aspx?me=nobody&to=alice"));
+        Assert.Contains(">bob&lt;3<", await Http.GetStringAsync(Site + "/private_chat?me=alice&to=bob<3"));
         Assert.Contains("proxies['telegramHub']", await Http.GetStringAsync(Site + "/signalr/hubs"));
     }
 
@@ -51,11 +53,11 @@ public class SiteTests
     {
         string text = Guid.NewGuid().ToString(), message = "{\"chat\":{\"id\":5},\"from\":{\"id\":7,\"username\":\"ann\"},\"text\":\"" + text + "\"}";
         var feed = Connect("telegramHub", "", out _);
-        foreach (string post in new[] { "/telegram-webhook.aspx message", "/webhook message", "/telegram-webhook edited_message", "/webhook" })
+        foreach (string post in new[] { "/telegram-webhook.aspx message", "/webhook message", "/telegram-webhook edited_message", "/webhook", "/telegram-webhook message -", "/webhook.aspx message -" })
         {
             string[] url = post.Split(' ');
             var body = new StringContent(url.Length > 1 ? "{\"" + url[1] + "\":" + message + "}" : "", null, "application/json");
-            Assert.Equal(HttpStatusCode.OK, (await Http.PostAsync(Site + url[0], body)).StatusCode);
+            Assert.Equal(url.Length < 3 ? HttpStatusCode.OK : HttpStatusCode.Forbidden, (await (url.Length < 3 ? Telegram : Http).PostAsync(Site + url[0], body)).StatusCode);
         }
         Assert.Matches(@"^\d\d:\d\d:\d\d \| @ann : " + text + "$", Next(feed));
         Assert.Null(Next(feed, 1000));

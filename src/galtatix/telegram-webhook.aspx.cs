@@ -10,6 +10,11 @@ namespace galtatix
     {
         protected void Page_Load(object sender, EventArgs e)
         {
+            if (Request.Headers["X-Telegram-Bot-Api-Secret-Token"] != ConfigurationManager.AppSettings["TelegramSecretToken"])
+            {
+                Response.StatusCode = 403;
+                return;
+            }
             string jsonData = new System.IO.StreamReader(Request.InputStream).ReadToEnd();
             if (string.IsNullOrEmpty(jsonData))
                 return;

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Web.UI;
 using System.Web.Script.Serialization;
@@ -9,6 +10,11 @@ namespace galtatix
     {
         protected void Page_Load(object sender, EventArgs e)
         {
+            if (Request.Headers["X-Telegram-Bot-Api-Secret-Token"] != ConfigurationManager.AppSettings["TelegramSecretToken"])
+            {
+                Response.StatusCode = 403;
+                return;
+            }
             string json;
             using (var reader = new StreamReader(Request.InputStream))
                 json = reader.ReadToEnd();

@@ -15,7 +15,7 @@ namespace galtatix
 
                 Session["User"] = from;
 
-                lblChatUser.Text = to.ToString();
+                lblChatUser.Text = Server.HtmlEncode(to);
                 hfFromUser.Value = from;
                 hfToUser.Value = to;
 
