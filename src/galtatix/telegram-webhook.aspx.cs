@@ -10,7 +10,7 @@ namespace galtatix
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (Request.Headers["X-Telegram-Bot-Api-Secret-Token"] != ConfigurationManager.AppSettings["TelegramSecretToken"])
+            if (!FromTelegram(Request))
             {
                 Response.StatusCode = 403;
                 return;
@@ -44,6 +44,10 @@ namespace galtatix
             }
 
             Response.StatusCode = 200; // Telegram expects 200
+        }
+        internal static bool FromTelegram(System.Web.HttpRequest request)
+        {
+            return request.Headers["X-Telegram-Bot-Api-Secret-Token"] == ConfigurationManager.AppSettings["TelegramSecretToken"];
         }
         internal static void SaveToDB(long chatId, long userId, string username, string text)
         {

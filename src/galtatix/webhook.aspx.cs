@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.IO;
 using System.Web.UI;
 using System.Web.Script.Serialization;
@@ -10,7 +9,7 @@ namespace galtatix
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (Request.Headers["X-Telegram-Bot-Api-Secret-Token"] != ConfigurationManager.AppSettings["TelegramSecretToken"])
+            if (!telegram_webhook.FromTelegram(Request))
             {
                 Response.StatusCode = 403;
                 return;
