@@ -24,8 +24,7 @@ namespace galtatix
             }
             else
             {
-                string alternateViewKeyword = AlternateView;
-                string switchUrl = GetRouteUrl(switchRouteName, new { view = alternateViewKeyword, __FriendlyUrls_SwitchViews = true });
+                string switchUrl = GetRouteUrl(switchRouteName, new { view = AlternateView, __FriendlyUrls_SwitchViews = true });
                 switchUrl += "?ReturnUrl=" + HttpUtility.UrlEncode(Request.RawUrl);
                 SwitchUrl = switchUrl;
             }
